@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/**
+ * Trigger子弹。
+ */ 
+public class BulletTrigger : MonoBehaviour {
+
+    // Start is called before the first frame update
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+}

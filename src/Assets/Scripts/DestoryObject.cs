@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DestoryObject : MonoBehaviour
+{
+    public void destoryObject() {
+        Destroy(gameObject);
+    }
+}
