@@ -110,11 +110,6 @@ public class PlayerController : MonoBehaviour {
 
         // 玩家获得无敌时间
         StartInvensible(0.5f);
-
-        // 血条更新
-        healthBar.rectTransform.localScale = new Vector3(healthBarWidth * playerStatus.health / 100f, healthBar.rectTransform.localScale.y, healthBar.rectTransform.localScale.z);
-        // 护盾显示状态
-        shieldBar.rectTransform.localScale = new Vector3(shieldBarWidth * playerStatus.shield / 100f, shieldBar.rectTransform.localScale.y, shieldBar.rectTransform.localScale.z);
     }
 
     /// <summary>
@@ -173,6 +168,10 @@ public class PlayerController : MonoBehaviour {
     void FixedUpdate() {
         // 血条始终处于player正上方
         status.transform.position = transform.position + offset;
+        // 血条更新
+        healthBar.rectTransform.localScale = new Vector3(healthBarWidth * playerStatus.health / 100f, healthBar.rectTransform.localScale.y, healthBar.rectTransform.localScale.z);
+        // 护盾显示状态
+        shieldBar.rectTransform.localScale = new Vector3(shieldBarWidth * playerStatus.shield / 100f, shieldBar.rectTransform.localScale.y, shieldBar.rectTransform.localScale.z);
 
         // 玩家无敌时间，更新一次
         if (playerStatus.invensible) {
