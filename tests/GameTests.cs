@@ -98,10 +98,14 @@ public class GameTests {
         Program.Wait(2f);
         Assert.True((target - (Vector2)Ship.transform.position).magnitude < 0.1f);
         Assert.Equal(0f, Ship.rb2d.velocity.magnitude);
+        // 血条在上方，护盾画布跟着飞船
+        Assert.True((Ship.status.transform.position - Ship.transform.position - new Vector3(0f, 0.8f, 0f)).magnitude < 1e-4f);
+        Assert.True((Ship.shield.transform.position - Ship.transform.position).magnitude < 1e-4f);
     }
 
     [Fact]
     public void BulletHurtsTheShipOnceInItsInvincibleTime() {
+        Object.Destroy(GameObject.FindGameObjectWithTag("Enemy"));
         BulletSmall bullet = Spawn(BulletPrefab<BulletSmall>(), 2f, 0f).GetComponent<BulletSmall>();
         Program.Wait(0.3f);
         Assert.Equal(1f - bullet.Damage / 100f, HealthBar, 3);
@@ -113,6 +117,10 @@ public class GameTests {
         Spawn(BulletPrefab<BulletSmall>(), 2f, 0f);
         Program.Wait(0.3f);
         Assert.Equal(0.6f, HealthBar, 3);
+        // 爆炸 0.5 秒后消失
+        Assert.NotEmpty(Object.FindObjectsOfType<DelayDestory>());
+        Program.Wait(0.5f);
+        Assert.Empty(Object.FindObjectsOfType<DelayDestory>());
     }
 
     [Fact]
@@ -210,6 +218,11 @@ public class GameTests {
         Assert.False(Alive(other));
         Assert.True(Alive(shooter));
         Assert.Equal("Score: " + other.score, Controller.scoreText.text);
+        // 自己的子弹离开后，发射的敌人也能被子弹击毁
+        Spawn(shooter.bullet, shooter.transform.position.x, shooter.transform.position.y);
+        Program.Wait(0.04f);
+        Assert.False(Alive(shooter));
+        Assert.Equal("Score: " + (other.score + shooter.score), Controller.scoreText.text);
     }
 
     [Fact]
