@@ -56,7 +56,7 @@ public static class Scenes {
         controller.scoreText = new GameObject("Score").AddComponent<Text>();
         controller.overScore = new GameObject("OverScore").AddComponent<Text>();
         controller.gameOver = new GameObject("GameOver").AddComponent<Canvas>();
-        controller.gameOver.gameObject.AddComponent<GameOverMenuAsstes>();
+        controller.gameOver.gameObject.AddComponent<GameOverMenuAssets>();
         controller.backgroundMusic = controllerObject.AddComponent<AudioSource>();
 
         // 玩家
@@ -74,9 +74,6 @@ public static class Scenes {
         ship.boom = boom;
         ship.powerUp = new AudioClip { name = "powerUp" };
         ship.gameController = controller;
-        // 速度乘了 Time.deltaTime：默认的 5 每秒只走 0.1，这里满速每秒 10，0.2 秒加到满速
-        ship.maxSpeed = 500f;
-        ship.acceleration = 2500f;
     }
 
     static void MainCamera() {

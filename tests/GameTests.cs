@@ -90,12 +90,16 @@ public class GameTests {
 
     [Fact]
     public void ShipFollowsTheMouseAndComesToRest() {
+        // 不出敌人，只看飞船
+        Controller.enabled = false;
+        Object.Destroy(GameObject.FindGameObjectWithTag("Enemy"));
         Input.mousePosition = new Vector3(1000f, 600f, 0f);
         Vector2 target = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-        Program.Wait(0.3f);
-        Assert.True((target - (Vector2)Ship.transform.position).magnitude < target.magnitude - 1f);
+        // 1 秒加到满速，满速是每秒 maxSpeed
+        Program.Wait(1.2f);
+        Assert.Equal(Ship.maxSpeed, Ship.rb2d.velocity.magnitude, 3);
         Assert.True(Vector2.Angle(Heading(Ship.transform), target) < 1f);
-        Program.Wait(2f);
+        Program.Wait(4f);
         Assert.True((target - (Vector2)Ship.transform.position).magnitude < 0.1f);
         Assert.Equal(0f, Ship.rb2d.velocity.magnitude);
         // 血条在上方，护盾画布跟着飞船

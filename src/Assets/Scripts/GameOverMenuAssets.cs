@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public class GameOverMenuAsstes : MonoBehaviour
+public class GameOverMenuAssets : MonoBehaviour
 {
     public void Restart() {
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);

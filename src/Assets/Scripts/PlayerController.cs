@@ -219,7 +219,7 @@ public class PlayerController : MonoBehaviour {
 
         // 刚体速度为当前动能 * max
         // 直接使用targetSpeedVector玩家静止时会产生j痕迹
-        rb2d.velocity = currentSpeedVector * maxSpeed * Time.deltaTime;
+        rb2d.velocity = currentSpeedVector * maxSpeed;
     }
 
     // 更新角色当前朝向
