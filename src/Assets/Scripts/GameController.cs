@@ -26,7 +26,6 @@ public class GameController : MonoBehaviour {
     private float waveTimer;
     private float playTime;
     private int score;
-    private GameObject tmpEnemy;
 
     public int getScore() {
         return score;
@@ -88,20 +87,17 @@ public class GameController : MonoBehaviour {
     void CreateWave() {
         Vector3 position = RandomInnerStartPosition();
 
-        GameObject tmp = Holes[Random.Range(0, Holes.Count)];
-        Instantiate(tmp, position, transform.rotation);
+        Instantiate(Holes[Random.Range(0, Holes.Count)], position, transform.rotation);
 
         int num = (int)Mathf.Log(score, 4);
         for (int i = 0; i < num; i++) {
-            GameObject enemy = Enemies[Random.Range(0, Enemies.Count)];
-            Instantiate(enemy, position, transform.rotation);
+            Instantiate(Enemies[Random.Range(0, Enemies.Count)], position, transform.rotation);
         }
     }
 
     // 创建敌人
     void CreateEnemy(Vector3 position) {
-        tmpEnemy = Enemies[Random.Range(0, Enemies.Count)];
-        Instantiate(tmpEnemy, position, transform.rotation);
+        Instantiate(Enemies[Random.Range(0, Enemies.Count)], position, transform.rotation);
     }
 
     Vector3 RandomOuterStartPosition() {
