@@ -92,7 +92,7 @@ public class EnemyBasic : MonoBehaviour {
         endPosition.y = Random.Range(-3f, 3f);
 
         player = GameObject.FindGameObjectWithTag("Player");
-        gameController = GameObject.FindGameObjectWithTag("GameController").gameObject.GetComponent<GameController>();
+        gameController = GameObject.FindGameObjectWithTag("GameController").GetComponent<GameController>();
 
         DisplayWarning();
     }

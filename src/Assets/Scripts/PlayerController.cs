@@ -187,7 +187,7 @@ public class PlayerController : MonoBehaviour {
             // 玩家爆炸
             Destroy(gameObject);
             spriteRenderer.enabled = false;
-            gameObject.GetComponent<PlayerController>().enabled = false;
+            enabled = false;
             Instantiate(boom, transform.position, transform.rotation);
         }
         

@@ -58,7 +58,7 @@ public class BulletSharp : MonoBehaviour {
     void Start()
     {
         player = GameObject.FindGameObjectWithTag("Player");
-        gameController = GameObject.FindGameObjectWithTag("GameController").gameObject.GetComponent<GameController>();
+        gameController = GameObject.FindGameObjectWithTag("GameController").GetComponent<GameController>();
 
         direction = (Vector2)(player.transform.position - transform.position).normalized;
     }
