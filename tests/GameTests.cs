@@ -29,7 +29,7 @@ public class GameTests {
     static EnemyBasic Enemy => Controller.Enemies[0].GetComponent<EnemyBasic>();
     static GameObject[] Bullets => GameObject.FindGameObjectsWithTag("Bullet");
 
-    static GameObject Spawn(GameObject prefab, float x, float y) => Object.Instantiate(prefab, new Vector3(x, y, 0f), Quaternion.Euler(0f, 0f, 0f));
+    static GameObject Spawn(GameObject prefab, float x, float y) => Object.Instantiate(prefab, new Vector3(x, y, 0f), Quaternion.identity);
     static GameObject BulletPrefab<T>() => Controller.Enemies.Select(e => e.GetComponent<EnemyBasic>().bullet).First(b => b.GetComponent<T>() != null);
     static bool Alive(Component c) => Object.FindObjectsOfType<Component>().Contains(c);
     static Vector2 ToShip(Component c) => Ship.transform.position - c.transform.position;

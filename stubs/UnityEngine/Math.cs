@@ -50,6 +50,8 @@ namespace UnityEngine
     {
         public float x, y, z, w;
 
+        public static Quaternion identity => new Quaternion { w = 1f };
+
         // 先绕 z，再绕 x，最后绕 y 旋转，单位为度
         public static Quaternion Euler(float x, float y, float z) {
             double r = System.Math.PI / 360.0;

@@ -58,9 +58,9 @@ public class EnemyBasic : MonoBehaviour {
 
             float prob = Random.Range(0.0f, 1.0f);
             if (prob < 0.05) {
-                Instantiate(shieldSmall, transform.position, Quaternion.Euler(0f, 0f, 0f));
+                Instantiate(shieldSmall, transform.position, Quaternion.identity);
             } else if (prob > 0.99) {
-                Instantiate(shieldBig, transform.position, Quaternion.Euler(0f, 0f, 0f));
+                Instantiate(shieldBig, transform.position, Quaternion.identity);
             }
 
             // 爆炸音效
@@ -223,7 +223,7 @@ public class EnemyBasic : MonoBehaviour {
             t.y = 4.5f;
         }
 
-        displayedWarning = Instantiate(warning, t, Quaternion.Euler(0f, 0f, 0f));
+        displayedWarning = Instantiate(warning, t, Quaternion.identity);
     }
 
     void MoveWarning() {

@@ -195,7 +195,7 @@ public class PlayerController : MonoBehaviour {
         direction = (Vector2)(Camera.main.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 10)) - transform.position);
         // 不偏出
         if (direction.magnitude < 0.1f) {
-            targetSpeedVector = new Vector2(0f, 0f);
+            targetSpeedVector = Vector2.zero;
         } else {
             targetSpeedVector = direction.normalized;
         }
