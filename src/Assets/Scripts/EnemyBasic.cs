@@ -138,7 +138,7 @@ public class EnemyBasic : MonoBehaviour {
 
     // 射击并延迟射击
     void Targeting(GameObject player) {
-        direction = (Vector2)(player.transform.position - transform.position).normalized;
+        direction = (player.transform.position - transform.position).normalized;
 
         Turning();
 

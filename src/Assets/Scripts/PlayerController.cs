@@ -192,7 +192,7 @@ public class PlayerController : MonoBehaviour {
         }
         
         // 鼠标方向
-        direction = (Vector2)(Camera.main.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 10)) - transform.position);
+        direction = Camera.main.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 10)) - transform.position;
         // 不偏出
         if (direction.magnitude < 0.1f) {
             targetSpeedVector = Vector2.zero;

@@ -84,7 +84,7 @@ public class BulletNoise : MonoBehaviour {
     
     // 地板式总体运动
     void Moving(GameObject player){
-        direction = (Vector2)(player.transform.position - transform.position).normalized;
+        direction = (player.transform.position - transform.position).normalized;
 
         direction += new Vector2(direction.y, -direction.x) * Mathf.Sin(Time.timeSinceLevelLoad / noiseDuration + offset);
 

@@ -60,7 +60,7 @@ public class BulletSharp : MonoBehaviour {
         player = GameObject.FindGameObjectWithTag("Player");
         gameController = GameObject.FindGameObjectWithTag("GameController").GetComponent<GameController>();
 
-        direction = (Vector2)(player.transform.position - transform.position).normalized;
+        direction = (player.transform.position - transform.position).normalized;
     }
 
     void FixedUpdate(){

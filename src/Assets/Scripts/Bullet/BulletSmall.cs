@@ -81,7 +81,7 @@ public class BulletSmall : MonoBehaviour {
     
     // 地板式总体运动
     void Moving(GameObject player){
-        direction = (Vector2)(player.transform.position - transform.position).normalized;
+        direction = (player.transform.position - transform.position).normalized;
 
         Turning();
 
